@@ -66,7 +66,8 @@ namespace Tests
 			using (BinaryReader reader = OpenRas(ras))
 			{
 				Assert.Equal(new[] { 600, 300 }, new[] { reader.ReadInt32(), reader.ReadInt32() });
-				Assert.Equal(new[] { 253000.75, 178000.25, 0.5, -0.5 },
+				// The TFW's upper left point becomes the left bottom one, 300 pixels of 0.5 m lower.
+				Assert.Equal(new[] { 252850.75, 178000.25, 0.5, 0.5 },
 					new[] { reader.ReadDouble(), reader.ReadDouble(), reader.ReadDouble(), reader.ReadDouble() });
 			}
 		}
@@ -130,7 +131,8 @@ namespace Tests
 		[InlineData("mapa.tab", "!table\n!version 300\n\nDefinition Table\n  File \"mapa.png\"\n  Type \"RASTER\"\n"
 			+ "  (1000, 2300) (0, 0) Label \"Pt 1\",\n  (1600, 2300) (300, 0) Label \"Pt 2\",\n"
 			+ "  (1000, 2000) (0, 200) Label \"Pt 3\",\n  (1600, 2000) (300, 200) Label \"Pt 4\"\n  Units \"m\"\n", 2000, 1000, 2, 1.5)]
-		[InlineData("mapa.tfw", "0.5\n0\n0\n-0.5\n178000.25\n253000.75\n", 253000.75, 178000.25, 0.5, -0.5)]
+		// The upper left point and a negative scale Y give the left bottom point and a positive scale.
+		[InlineData("mapa.tfw", "0.5\n0\n0\n-0.5\n178000.25\n253000.75\n", 252950.75, 178000.25, 0.5, 0.5)]
 		public void GeoRefReaderReadsPositionAndScale(string name, string content, double x, double y, double scaleX, double scaleY)
 		{
 			string path = Path.Combine(dir, name);

@@ -62,7 +62,7 @@ namespace Dalnolia.MapaZas.NarzedziaZewnetrzne
                 xmlReaderSettings.ValidationType = ValidationType.Schema;
                 // Warnings raise the handler too, so they count as errors and make the result
                 // false.
-                xmlReaderSettings.ValidationFlags = XmlSchemaValidationFlags.ReportValidationWarnings;
+                xmlReaderSettings.ValidationFlags |= XmlSchemaValidationFlags.ReportValidationWarnings;
                 xmlReaderSettings.CloseInput = true;
                 xmlReaderSettings.ConformanceLevel = ConformanceLevel.Auto;
                 xmlReaderSettings.Schemas = xmlSchemaSet;

@@ -258,8 +258,7 @@ namespace RastConv
 			try
 			{
 				string line = reader.ReadLine();
-				// Lines 2 and 3 hold rotation terms and are skipped. Scale.Y keeps its sign here,
-				// so for the example it is -0.175.
+				// Lines 2 and 3 hold rotation terms and are skipped.
 				scale.X = double.Parse(line, nfi);
 				reader.ReadLine();
 				reader.ReadLine();
@@ -276,6 +275,9 @@ namespace RastConv
 			{
 				throw new Exception(string.Format("Błąd w trakcie czytania z pliku TFW. {0}", ex.Message));
 			}
+			//Upper left point and negative scale Y are turned into the left bottom point and meters per pixel
+			p1.X += scale.Y * imageHeight;
+			scale.Y = Math.Abs(scale.Y);
 		}
 
 		protected int imageWidth, imageHeight;

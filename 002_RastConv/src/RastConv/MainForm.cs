@@ -493,11 +493,12 @@ namespace RastConv
 				conv.ResterScale = rasterScale;
 				conv.GeorefFileName = null;
 			}
-			ProgressForm prog = new ProgressForm(conv);
-			// The form closes only after a successful conversion. Otherwise it stays open for
-			// another attempt.
-			if (prog.ShowDialog() == DialogResult.OK) {
-				Close();
+			using (ProgressForm prog = new ProgressForm(conv)) {
+				// The form closes only after a successful conversion. Otherwise it stays open for
+				// another attempt.
+				if (prog.ShowDialog() == DialogResult.OK) {
+					Close();
+				}
 			}
 		}
 
