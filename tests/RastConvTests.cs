@@ -80,7 +80,7 @@ namespace Tests
 			// The window builds the output path with a backslash.
 			conv.RastOutFileName = dir + "\\mapa.ras";
 			conv.RasterPosition = new PointD(5000, 6000);
-			conv.ResterScale = new PointD(0.25, 0.5);
+			conv.RasterScale = new PointD(0.25, 0.5);
 			conv.GeorefFileName = null;
 			ProgressForm prog = new ProgressForm(conv);
 			prog.SuccessDialogOff = true;

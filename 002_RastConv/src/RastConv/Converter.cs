@@ -35,9 +35,9 @@ namespace RastConv
 						error = "Nieprawidłowy plik z danymi wpasowania.";
 						GeoRefReader reader = new GeoRefReader(GeorefFileName, width, height);
 						RasterPosition = reader.GetPosition();
-						ResterScale = reader.GetScale();
+						RasterScale = reader.GetScale();
 					}
-					RasterInfo info = new RasterInfo(width, height, RasterPosition, ResterScale);
+					RasterInfo info = new RasterInfo(width, height, RasterPosition, RasterScale);
 					progress.Maximum = 0;
 					foreach (RasterLevel level in info.Levels)
 					{
@@ -102,7 +102,7 @@ namespace RastConv
 		public string	RastOutFileName;
 		public string	GeorefFileName;		//Null when position and scale are given
 		public PointD	RasterPosition;
-		public PointD	ResterScale;
+		public PointD	RasterScale;
 
 		protected IWin32Window	owner;
 	}

@@ -490,7 +490,7 @@ namespace RastConv
 				conv.GeorefFileName = txtGeoref.Text;
 			} else {
 				conv.RasterPosition = rasterTopLeft;
-				conv.ResterScale = rasterScale;
+				conv.RasterScale = rasterScale;
 				conv.GeorefFileName = null;
 			}
 			using (ProgressForm prog = new ProgressForm(conv)) {
